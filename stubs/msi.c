@@ -33,6 +33,9 @@ static intptr_t add_slot(LibmsiDatabase *db, LibmsiSummaryInfo *si)
 			h = i;
 		}
 	pthread_mutex_unlock(&lock);
+	/* A full table gives no handle and releases what it was given. */
+	if (!h)
+		g_object_unref(db ? (gpointer)db : (gpointer)si);
 	return h;
 }
 
@@ -104,6 +107,12 @@ static char *package_code(LibmsiDatabase *db)
 	return code;
 }
 
+static uint32_t open_database(const char *path, intptr_t *phDatabase)
+{
+	LibmsiDatabase *db = path ? libmsi_database_new(path, LIBMSI_DB_FLAGS_READONLY, NULL, NULL) : NULL;
+	return db && (*phDatabase = add_slot(db, NULL)) ? ERROR_SUCCESS : ERROR_INSTALL_PACKAGE_OPEN_FAILED;
+}
+
 uint32_t MsiCloseHandle(intptr_t hAny)
 {
 	if (hAny == 0)
@@ -138,12 +147,9 @@ uint32_t MsiOpenDatabaseW(const uint16_t *szDatabasePath, intptr_t szPersist, in
 	if (szPersist != 0)
 		return ERROR_CALL_NOT_IMPLEMENTED;
 	char *path = utf8(szDatabasePath);
-	LibmsiDatabase *db = path ? libmsi_database_new(path, LIBMSI_DB_FLAGS_READONLY, NULL, NULL) : NULL;
+	uint32_t rc = open_database(path, phDatabase);
 	g_free(path);
-	if (!db)
-		return ERROR_INSTALL_PACKAGE_OPEN_FAILED;
-	*phDatabase = add_slot(db, NULL);
-	return ERROR_SUCCESS;
+	return rc;
 }
 
 uint32_t MsiGetSummaryInformationW(intptr_t hDatabase, const uint16_t *szDatabasePath, uint32_t uiUpdateCount, intptr_t *phSummaryInfo)
@@ -151,10 +157,7 @@ uint32_t MsiGetSummaryInformationW(intptr_t hDatabase, const uint16_t *szDatabas
 	if (!valid(hDatabase) || !slots[hDatabase].db)
 		return ERROR_INVALID_HANDLE_STATE;
 	LibmsiSummaryInfo *si = libmsi_summary_info_new(slots[hDatabase].db, uiUpdateCount, NULL);
-	if (!si)
-		return ERROR_INSTALL_PACKAGE_OPEN_FAILED;
-	*phSummaryInfo = add_slot(NULL, si);
-	return ERROR_SUCCESS;
+	return si && (*phSummaryInfo = add_slot(NULL, si)) ? ERROR_SUCCESS : ERROR_INSTALL_PACKAGE_OPEN_FAILED;
 }
 
 uint32_t MsiSummaryInfoGetPropertyW(intptr_t hSummaryInfo, uint32_t uiProperty, uintptr_t *puiDataType, intptr_t *piValue, int32_t *pftValue, uint16_t *szValueBuf, int32_t *pcchValueBuf)
@@ -216,11 +219,8 @@ uint32_t MsiOpenProductW(const uint16_t *szProduct, intptr_t *hProduct)
 	char *product = utf8(szProduct);
 	gchar **f = product ? installed(0, product) : NULL;
 	uint32_t rc = ERROR_UNKNOWN_PRODUCT;
-	if (f) {
-		gunichar2 *path = g_utf8_to_utf16(f[2], -1, NULL, NULL, NULL);
-		rc = MsiOpenDatabaseW(path, 0, hProduct);
-		g_free(path);
-	}
+	if (f)
+		rc = open_database(f[2], hProduct);
 	g_strfreev(f);
 	g_free(product);
 	return rc;
