@@ -24,7 +24,7 @@ namespace Example
 
 			Console.Out.WriteLine("Install: {0}", Install(installerPath, true));
 			Console.Out.WriteLine("Uninstall: {0}", Uninstall(installerPath, true));
-			Process installation = InstallAsync(installerPath, true, new[] { "/D=C:\\My Apps" });
+			Process installation = InstallAsync(installerPath, true, new[] { "/NCRC" });
 			Console.Out.Write(installation.StandardOutput.ReadToEnd());
 			installation.WaitForExit();
 			Console.Out.WriteLine("InstallAsync exit code: {0}", installation.ExitCode);

@@ -1,4 +1,3 @@
-using System.Runtime.InteropServices;
 using MsiHelper;
 
 // Run through stubs/run, which puts the Windows Installer stand-in in reach. The tests share its
@@ -110,7 +109,7 @@ public class MsiHelperTests
 	[Fact]
 	public void InvokeNamesAFailingCodeThatMsiErrorHolds()
 	{
-		var msiexec = Helpers.Script("C:\\WINDOWS\\system32\\msiexec.exe", "exit 87");
+		var msiexec = Helpers.Script("msiexec.exe", "exit 87");
 		var path = Environment.GetEnvironmentVariable("PATH");
 		Environment.SetEnvironmentVariable("PATH", Path.GetDirectoryName(msiexec) + ":" + path);
 		try
@@ -129,18 +128,10 @@ public class MsiHelperTests
 	public void MsiOpenProductOpensAnInstalledProduct()
 	{
 		var product = NewPackage();
-		IntPtr handle = Marshal.AllocHGlobal(IntPtr.Size);
-		try
-		{
-			Assert.Equal((uint)MsiError.ERROR_UNKNOWN_PRODUCT, MsiDll.MsiOpenProduct(product.Product.ToString("B"), handle));
-			MsiExec.InstallPassive(product.Path);
-			Assert.Equal(0u, MsiDll.MsiOpenProduct(product.Product.ToString("B"), handle));
-			Assert.NotEqual(IntPtr.Zero, Marshal.ReadIntPtr(handle));
-			Assert.Equal(0u, MsiDll.MsiCloseHandle(Marshal.ReadIntPtr(handle)));
-		}
-		finally
-		{
-			Marshal.FreeHGlobal(handle);
-		}
+		Assert.Equal((uint)MsiError.ERROR_UNKNOWN_PRODUCT, MsiDll.MsiOpenProduct(product.Product.ToString("B"), out IntPtr handle));
+		MsiExec.InstallPassive(product.Path);
+		Assert.Equal(0u, MsiDll.MsiOpenProduct(product.Product.ToString("B"), out handle));
+		Assert.NotEqual(IntPtr.Zero, handle);
+		Assert.Equal(0u, MsiDll.MsiCloseHandle(handle));
 	}
 }

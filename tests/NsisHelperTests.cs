@@ -20,14 +20,16 @@ public class NsisHelperTests
 	}
 
 	[Fact]
-	public void InstallAsyncPassesSilentPathAndQuotedExtraArguments()
+	public void InstallAsyncPassesSilentFlagQuotedExtraArgumentsAndPathLast()
 	{
-		using var process = InstallAsync(Installer, true, new[] { "/D=C:\\My Apps", "/NCRC" });
-		Assert.Equal($"\"/S _?={Installer}\" \"/D=C:\\My Apps\" /NCRC", process.StartInfo.Arguments);
+		// A path with a space, which _?= must take unquoted at the end of the command line.
+		var installer = Path.Combine(Directory.CreateTempSubdirectory("nsis ").FullName, "installer");
+		File.CreateSymbolicLink(installer, Installer);
+		using var process = InstallAsync(installer, true, new[] { "/NCRC", "/NAME=My App" });
+		Assert.Equal($"/S /NCRC \"/NAME=My App\" _?={installer}", process.StartInfo.Arguments);
 		var output = process.StandardOutput.ReadToEnd();
 		process.WaitForExit();
-		Assert.Contains("Option: /S\n", output);
-		Assert.Contains($"Option: _?={Installer}\n", output);
+		Assert.Equal($"Option: /S\nOption: /NCRC\nQuoted: /NAME=My App\nDirectory: {installer}\nFinished silently.\n", output);
 		Assert.Equal(0, process.ExitCode);
 	}
 }

@@ -114,9 +114,8 @@ namespace MsiHelper
 
 				MsiError err = MsiError.ERROR_SUCCESS;
 
-				// Enumeration stops only on ERROR_NO_MORE_ITEMS; any other failure code still adds
-				// whatever the buffer holds, so a failing call can throw from the Guid constructor
-				// instead of ending the loop.
+				// Enumeration stops on ERROR_NO_MORE_ITEMS; any other failure code throws before the
+				// buffer is parsed.
 				for (uint i = 0; err != (MsiError)ERROR_NO_MORE_ITEMS; i++)
 				{
 					// A fresh 38-character buffer is made each pass because the native call writes
@@ -129,7 +128,10 @@ namespace MsiHelper
 					// The last call writes nothing useful, so its buffer must not be parsed as a
 					// GUID.
 					if (err != (MsiError)ERROR_NO_MORE_ITEMS)
+					{
+						AssertSuccessCode((uint)err);
 						AllProductGuids.Add(new Guid(ProductCode));
+					}
 				}
 
 				return AllProductGuids.ToArray();
@@ -157,7 +159,7 @@ namespace MsiHelper
 		private static extern uint MsiOpenPackage(string szPackagePath, out IntPtr hProduct);
 
 		[DllImport("msi.dll", EntryPoint = "MsiOpenProductW", SetLastError = false, ExactSpelling = true, CharSet = CharSet.Unicode)]
-		public static extern uint MsiOpenProduct(string szProduct, IntPtr hProduct);
+		public static extern uint MsiOpenProduct(string szProduct, out IntPtr hProduct);
 
 		[DllImport("msi.dll", SetLastError = false, ExactSpelling = true, CharSet = CharSet.Unicode)]
 		public static extern uint MsiCloseHandle(IntPtr hAny);

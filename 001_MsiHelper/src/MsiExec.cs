@@ -81,11 +81,11 @@ namespace MsiHelper
 		/// <exception cref="FailedExitCodeException">The process ended with an exit code other than 0. "A defined exit code of zero typically indicates a success, while a non-zero exit code indicates some failure." {@link http://msdn.microsoft.com/library/en-us/csref/html/vclrfsystemdiagnosticsprocessclassexitcodetopic.asp}</exception>
 		public static void Invoke(string[] args)
 		{
-			Process p = InvokeAsync(args);
-			// Output is read only after exit, so a process that fills the redirected output pipe
-			// could block before exiting.
-			p.WaitForExit();
+			using Process p = InvokeAsync(args);
+			// Output is read to its end before waiting, so a process that fills the redirected
+			// output pipe cannot block before exiting.
 			Console.Out.Write(p.StandardOutput.ReadToEnd());
+			p.WaitForExit();
 
 			if (p.ExitCode != 0)
 			{
@@ -129,8 +129,7 @@ namespace MsiHelper
 		public static Process InvokeAsync(string[] args)
 		{
 			Process p = new Process();
-			// The executable path is fixed rather than taken from the system directory.
-			ProcessStartInfo StartInfo = new ProcessStartInfo("C:\\WINDOWS\\system32\\msiexec.exe");
+			ProcessStartInfo StartInfo = new ProcessStartInfo(Path.Combine(Environment.SystemDirectory, "msiexec.exe"));
 			StartInfo.Arguments = String.Join(" ", args);
 			// Output is redirected, which requires UseShellExecute to be false.
 			StartInfo.RedirectStandardOutput = true;

@@ -27,8 +27,8 @@ namespace NsisHelper
             for (int i = 0; i < fixedArgs.Length; i++)
             {
                 // Arguments holding any quote character are passed unchanged, as the caller is
-                // taken to have quoted them already.
-                if(fixedArgs[i].Contains("\"") || fixedArgs[i].Contains("'") || fixedArgs[i].Contains("`"))
+                // taken to have quoted them already; so is _?=, which NSIS reads unquoted to the end.
+                if(fixedArgs[i].Contains("\"") || fixedArgs[i].Contains("'") || fixedArgs[i].Contains("`") || fixedArgs[i].StartsWith("_?="))
                     continue;
                 // Only arguments with spaces are wrapped, e.g. C:\My Apps becomes "C:\My Apps".
                 if(fixedArgs[i].Contains(" "))
@@ -49,12 +49,12 @@ namespace NsisHelper
         public static NsisExitCode Uninstall(string path, bool silent) 
         {
             // When not silent the single empty argument joins to an empty argument string.
-            var uninstallProcess = InvokeAsync(path, new[] { silent ? "/S" : "" });
+            using var uninstallProcess = InvokeAsync(path, new[] { silent ? "/S" : "" });
+
+            // Output is redirected, so it is read to its end, and echoed, before waiting for the exit.
+            Console.Out.Write(uninstallProcess.StandardOutput.ReadToEnd());
 
             uninstallProcess.WaitForExit();
-
-            // Output is redirected, so it is echoed here only after the process has exited.
-            Console.Out.Write(uninstallProcess.StandardOutput.ReadToEnd());
 
             // Any exit code other than 0 or 2 raises an exception.
             switch (uninstallProcess.ExitCode)
@@ -70,11 +70,11 @@ namespace NsisHelper
             
         public static NsisExitCode Install(string path, bool silent) 
         {
-            var installProcess = InvokeAsync(path, new[] { silent ? "/S" : "" });
-
-            installProcess.WaitForExit();
+            using var installProcess = InvokeAsync(path, new[] { silent ? "/S" : "" });
 
             Console.Out.Write(installProcess.StandardOutput.ReadToEnd());
+
+            installProcess.WaitForExit();
 
             switch (installProcess.ExitCode)
             {
@@ -89,12 +89,13 @@ namespace NsisHelper
         
         public static Process InstallAsync(string path, bool silent, string[] extraArgs)
         {
-            var args = new string[1 + extraArgs.Length];
-            // The first element carries the optional silent flag and the _?= option with the path;
-            // extra arguments follow in order.
-            args[0] = (silent ? "/S " : "") + "_?=" + path;
+            var args = new string[2 + extraArgs.Length];
+            // The first element carries the optional silent flag, extra arguments follow in order,
+            // and the _?= option with the path comes last, as NSIS requires.
+            args[0] = silent ? "/S" : "";
             for(int i = 0; i < extraArgs.Length; i++)
                 args[1 + i] = extraArgs[i];
+            args[1 + extraArgs.Length] = "_?=" + path;
             Process uninstallProcess = InvokeAsync(path, args);
 
             return uninstallProcess;
