@@ -18,10 +18,10 @@ namespace NsisHelper
         /// Starts the process and returns at once; the caller owns the returned Process and decides
         /// whether to wait.
         /// </summary>
-        private static Process InvokeAsync(string uninstallerPath, string[] args)
+        private static Process InvokeAsync(string path, string[] args)
         {
             var installationProcess = new Process();
-            var startInfo = new ProcessStartInfo(uninstallerPath);
+            var startInfo = new ProcessStartInfo(path);
             // Copy the array so quoting never alters the caller's array.
             var fixedArgs =  (string[])args.Clone();
             for (int i = 0; i < fixedArgs.Length; i++)
@@ -96,9 +96,7 @@ namespace NsisHelper
             for(int i = 0; i < extraArgs.Length; i++)
                 args[1 + i] = extraArgs[i];
             args[1 + extraArgs.Length] = "_?=" + path;
-            Process uninstallProcess = InvokeAsync(path, args);
-
-            return uninstallProcess;
+            return InvokeAsync(path, args);
         }
     }
 }
