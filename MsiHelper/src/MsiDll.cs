@@ -294,9 +294,7 @@ namespace MsiHelper
 		{
 			// Throws for a missing file or a package that cannot be opened rather than returning
 			// false.
-			Guid ProductCode = MsiDll.MsiFileProductCode(msiPath);
-
-			return ProductIsInstalled(ProductCode);
+			return ProductIsInstalled(MsiDll.MsiFileProductCode(msiPath));
 		}
 	}
 }
